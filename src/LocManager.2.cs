@@ -24,6 +24,27 @@ namespace 猫娘
             catch { return null; }
         }
 
+        // 忘掉外置路径，下次启动用内置文本
+        public static void ResetExternalPath()
+        {
+            string path = Path.Combine("猫娘的小本本", LangPathFile);
+            if (File.Exists(path)) File.Delete(path);
+        }
+
+        // 外置文件存在就读它，否则读内置的lang.json
+        private static void LoadAllTranslations()
+        {
+            string external = GetExternalPath();
+            if (!string.IsNullOrEmpty(external) && File.Exists(external))
+            {
+                ParseJson(File.ReadAllText(external, Encoding.UTF8));
+                return;
+            }
+            using (var stream = typeof(LocManager).Assembly.GetManifestResourceStream("lang.json"))
+            using (var reader = new StreamReader(stream, Encoding.UTF8))
+                ParseJson(reader.ReadToEnd());
+        }
+
         public static void Init(string startupLang = null)
         {
 			// 先加载所有语言（确保启动提示可以使用）

@@ -4,8 +4,6 @@ using System.Text;
 
 namespace 猫娘 {
     public static partial class LocManager {
-        private const string LangPathFile = "config/lang_path.dat";
-
         public static string CurrentLang {
             get { return _lang; }
         }

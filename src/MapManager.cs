@@ -3,6 +3,16 @@ using System.Threading;
 
 namespace 猫娘
 {
+    public class Location
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int RequiredAffection { get; set; }
+        public string Emoji { get; set; }
+        public string[] Events { get; set; }
+    }
+
     public static class MapManager
     {
         private static string _currentLocation = "home";

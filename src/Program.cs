@@ -414,9 +414,9 @@ namespace 猫娘
             }
 
             string banner = LocManager.Get("ui_welcome_banner");
-            ConsoleHelper.WriteColored("╔══════════════════════════════════╗", ConsoleColor.Yellow);
-            ConsoleHelper.WriteColored("║         " + banner + PadWelcomeText(banner) + "║", ConsoleColor.Yellow);
-            ConsoleHelper.WriteColored("╚══════════════════════════════════╝", ConsoleColor.Yellow);
+            ConsoleHelper.WriteColoredLine("╔══════════════════════════════════╗", ConsoleColor.Yellow);
+            ConsoleHelper.WriteColoredLine("║         " + banner + PadWelcomeText(banner) + "║", ConsoleColor.Yellow);
+            ConsoleHelper.WriteColoredLine("╚══════════════════════════════════╝", ConsoleColor.Yellow);
             ConsoleHelper.WriteLine();
 
             if (canSign)
@@ -1209,6 +1209,19 @@ namespace 猫娘
             ConsoleHelper.WriteLine();
             haogan.change(1, true);
             haogan.save(); days.change_action(1); days.save(); pgiitem();
+        }
+
+        static void DoJue()
+        {
+            string[] r = LocManager.GetList("jue_resp");
+            ConsoleHelper.WriteCat(r[rand.Next(0, r.Length)]);
+            ConsoleHelper.WriteLine();
+            haogan.change(2, false); haogan.save(); days.change_action(1); days.save();
+            int pranks; int.TryParse(SaveHelper.LoadEncrypted(Constants.PrankCountFile), out pranks); pranks++;
+            SaveHelper.SaveEncrypted(Constants.PrankCountFile, pranks.ToString());
+            if (pranks >= 15) achievements?.Unlock("prank_15");
+            if (pranks >= 5) achievements?.Unlock("prank_5");
+            achievements?.Unlock("prank_1");
         }
 
         static void DoChat()

@@ -656,6 +656,7 @@ namespace 猫娘
         private void RecordWin()
         {
             haogan.GameWins++;
+            haogan.save();
             if (haogan.GameWins >= 10)
                 Program.achievements?.Unlock("game_10");
         }
