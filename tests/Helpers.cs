@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Xunit;
 using 猫娘;
 
@@ -48,27 +49,75 @@ public static class Helpers
     }
 
     // mono 猫娘.exe args：每行一个命令写进标准输入，最后是退出命令；返回程序打印的全部内容
-    public static string Run(string dir, string args, params string[] lines)
+    public static string Run(string dir, string args, params string[] lines) => new Game(dir, args).Send(lines).Finish();
+}
+
+// 像玩家一样运行的程序：可以边看输出边输入（重启后的新进程共用同一个输入输出）
+public class Game
+{
+    readonly Process process;
+    readonly StringBuilder output = new StringBuilder();
+    readonly Thread reader;
+    readonly StreamWriter input;
+    readonly string dir;
+
+    public Game(string dir, string args, string proxy = null)
     {
+        this.dir = dir;
         var psi = new ProcessStartInfo("mono", "猫娘.exe " + args)
         {
             WorkingDirectory = dir,
             UseShellExecute = false,
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
-            RedirectStandardError = true,
             StandardOutputEncoding = Encoding.UTF8,
         };
-        using (var p = Process.Start(psi))
+        if (proxy != null) psi.EnvironmentVariables["http_proxy"] = proxy;
+        process = Process.Start(psi);
+        input = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false));
+        reader = new Thread(() =>
         {
-            var err = p.StandardError.ReadToEndAsync();
-            var input = new StreamWriter(p.StandardInput.BaseStream, new UTF8Encoding(false));
-            foreach (string line in lines) input.Write(line + "\n");
-            input.Write(W("cmd_exit") + "\n");
-            input.Flush();
-            var output = p.StandardOutput.ReadToEndAsync();
-            if (!p.WaitForExit(90000)) { p.Kill(); throw new TimeoutException(output.Result); }
-            return output.Result;
+            var buffer = new char[4096];
+            int n;
+            while ((n = process.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
+                lock (output) output.Append(buffer, 0, n);
+        });
+        reader.Start();
+    }
+
+    public string Output { get { lock (output) return output.ToString(); } }
+
+    public Game Send(params string[] lines)
+    {
+        foreach (string line in lines) input.Write(line + "\n");
+        input.Flush();
+        return this;
+    }
+
+    // 等到输出里出现 times 次 text
+    public Game WaitFor(string text, int times = 1)
+    {
+        for (int waited = 0; waited < 60000; waited += 100)
+        {
+            string o = Output;
+            if ((o.Length - o.Replace(text, "").Length) / text.Length >= times) return this;
+            Thread.Sleep(100);
         }
+        End();
+        throw new TimeoutException("no " + text + " in:\n" + Output);
+    }
+
+    // 输入退出命令，等所有进程（包括重启出来的）结束
+    public string Finish()
+    {
+        Send(Helpers.W("cmd_exit"));
+        if (!reader.Join(90000)) { End(); throw new TimeoutException(Output); }
+        return Output;
+    }
+
+    void End()
+    {
+        try { process.Kill(); } catch { }
+        Process.Start("pkill", "-f " + dir)?.WaitForExit();
     }
 }
