@@ -20,5 +20,5 @@ for help in "$here"/../src/help*.txt; do [ -e "$help" ] && cp "$help" "$served/"
 cp "$here/updata/bin/Debug/net48/updata.exe" "$www/c%23/updata.exe"
 
 python3 "$here/server.py" --ca-only
-cert-sync --user --quiet "$here/ca/ca.crt" >&2 || cert-sync --user "$here/ca/ca.crt" >&2
+cert-sync --user "$here/ca/ca.crt" >&2
 exec python3 "$here/server.py" --port "$port" --www "$www"

@@ -23,7 +23,9 @@ CA_DIR = os.path.join(HERE, "ca")
 
 
 def make_ca():
-    """Makes the stand-in CA and the certificate for both hosts, once."""
+    """Makes the stand-in CA and the certificate for both hosts, once. Each CA gets a name of its
+    own: Mono's store files certificates by a hash of the name, and cert-sync drops a CA that an
+    earlier one of the same name held."""
     crt = os.path.join(CA_DIR, "server.crt")
     if os.path.exists(crt):
         return
@@ -33,7 +35,7 @@ def make_ca():
         subprocess.run(["openssl", *args], cwd=CA_DIR, check=True, capture_output=True)
 
     run("req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650", "-keyout", "ca.key", "-out", "ca.crt",
-        "-subj", "/CN=nya stand-in CA", "-addext", "basicConstraints=critical,CA:TRUE",
+        "-subj", "/CN=nya stand-in CA " + os.urandom(4).hex(), "-addext", "basicConstraints=critical,CA:TRUE",
         "-addext", "keyUsage=critical,keyCertSign,cRLSign")
     run("req", "-newkey", "rsa:2048", "-nodes", "-keyout", "server.key", "-out", "server.csr", "-subj", "/CN=" + HOSTS[0])
     with open(os.path.join(CA_DIR, "san.ext"), "w") as f:
