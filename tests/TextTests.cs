@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using 猫娘;
+
+// 玩家看到和输入的文字：命令词和帮助
+public class TextTests
+{
+    // 这种语言的全部命令词
+    static string[] CommandWords(string lang)
+    {
+        Helpers.Fresh(lang);
+        return Regex.Matches(LocManager.ExportLang(lang), "\"cmd_\\w+\": \"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    // 命令词不能被彩蛋、nya 命令或「喵喵」开头的回应先抢走
+    [Theory]
+    [InlineData("zh")]
+    public void CommandWordsReachTheCommandTable(string lang)
+    {
+        foreach (string word in CommandWords(lang))
+        {
+            Assert.False(word.StartsWith("nya", StringComparison.OrdinalIgnoreCase) || word.StartsWith("喵喵"), word);
+            Assert.False(EasterEggs.TryTrigger(word), word);
+        }
+    }
+
+    [Theory]
+    [InlineData("zh", "help.txt")]
+    public void HelpBesideTheProgramNamesEveryCommand(string lang, string file)
+    {
+        string[] words = CommandWords(lang);
+        string help = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
+        foreach (string word in words) Assert.Contains(word, help);
+
+        string dir = Helpers.GameFolder(lang);
+        File.WriteAllText(Path.Combine(dir, file), help);
+        Assert.Contains(help.Trim(), Helpers.Run(dir, "-d -n", "nya help").Replace("\r", ""));
+    }
+}
