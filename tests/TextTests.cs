@@ -8,10 +8,9 @@ using 猫娘;
 // 玩家看到和输入的文字：命令词和帮助
 public class TextTests
 {
-    // 这种语言的全部命令词
+    // 当前语言的全部命令词
     static string[] CommandWords(string lang)
     {
-        Helpers.Fresh(lang);
         return Regex.Matches(LocManager.ExportLang(lang), "\"cmd_\\w+\": \"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
     }
 
@@ -20,6 +19,7 @@ public class TextTests
     [InlineData("zh")]
     public void CommandWordsReachTheCommandTable(string lang)
     {
+        Helpers.Fresh(lang);
         foreach (string word in CommandWords(lang))
         {
             Assert.False(word.StartsWith("nya", StringComparison.OrdinalIgnoreCase) || word.StartsWith("喵喵"), word);
@@ -31,11 +31,10 @@ public class TextTests
     [InlineData("zh", "help.txt")]
     public void HelpBesideTheProgramNamesEveryCommand(string lang, string file)
     {
-        string[] words = CommandWords(lang);
-        string help = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
-        foreach (string word in words) Assert.Contains(word, help);
-
         string dir = Helpers.GameFolder(lang);
+        string help = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
+        foreach (string word in CommandWords(lang)) Assert.Contains(word, help);
+
         File.WriteAllText(Path.Combine(dir, file), help);
         Assert.Contains(help.Trim(), Helpers.Run(dir, "-d -n", "nya help").Replace("\r", ""));
     }
