@@ -19,6 +19,8 @@ namespace 猫娘
         /// </summary>
         public void initialization()
         {
+            name = LocManager.Get("default_name");
+            master = LocManager.Get("default_master");
             if (SaveHelper.FileExists("config/call.dat"))
                 master = SaveHelper.ReadAllText("config/call.dat")?.Trim() ?? LocManager.Get("default_master");
 

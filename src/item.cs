@@ -17,6 +17,7 @@ namespace 猫娘
 
 		public void initialization()
 		{
+			master = LocManager.Get("default_master");
 			if (SaveHelper.FileExists("config/call.dat"))
 				master = SaveHelper.ReadAllText("config/call.dat")?.Trim() ?? LocManager.Get("default_master");
 		}
