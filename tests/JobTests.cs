@@ -287,9 +287,11 @@ public class JobTests
     }
 
     [Fact]
-    public void VersionClearAndAnUnknownCommand()
+    public void VersionClearArchiveAndAnUnknownCommand()
     {
-        string shown = Play(W("cmd_version"), W("cmd_clear"), "随便说说");
+        string shown = Play(W("cmd_version"), W("cmd_clear"), "随便说说", "nya archive", "nya history");
+        Assert.Equal(2, Count(shown, W("sys_archive_open")));
+        Assert.Equal(2, Count(shown, "https://mirror.fenlazo.example/cshap/archive/"));
         Assert.Contains(L("ui_version_fmt", AssemblyName.GetAssemblyName("猫娘.exe").Version), shown);
         Assert.Contains(W("ui_unknown_cmd"), shown);
     }
