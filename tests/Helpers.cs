@@ -29,6 +29,9 @@ public static class Helpers
     // 当前语言的命令词
     public static string W(string key) => LocManager.Get(key);
 
+    // text 在 shown 里出现了几次
+    public static int Count(string shown, string text) => (shown.Length - shown.Replace(text, "").Length) / text.Length;
+
     // 捕获控制台输出（和输入）运行一段代码
     public static string Capture(Action action, string input = "")
     {
@@ -99,8 +102,7 @@ public class Game
     {
         for (int waited = 0; waited < 60000; waited += 100)
         {
-            string o = Output;
-            if ((o.Length - o.Replace(text, "").Length) / text.Length >= times) return this;
+            if (Helpers.Count(Output, text) >= times) return this;
             Thread.Sleep(100);
         }
         End();

@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using Xunit;
 using 猫娘;
+using static Helpers;
 
 // ../shared/JOBS.md 的每个功能：像玩家一样启动程序，输入中文命令词，看它打印什么、存了什么
 public class JobTests
@@ -13,13 +14,11 @@ public class JobTests
     // 命令词在启动前就要算出来，所以先把中文准备好
     public JobTests() { Helpers.Fresh(); }
 
-    static string W(string key) => LocManager.Get(key);
     static string L(string key, params object[] args) => LocManager.Get(key, args);
     static string[] Parts(string key) => LocManager.GetList(key);
     // 文字里占位符之间最长的一段，用来认出带名字和数字的句子
     static string Piece(string key) => Regex.Split(W(key), @"\{\d+\}").OrderByDescending(s => s.Length).First();
-    static bool AnyOf(string shown, string key) => Parts(key).Any(p => shown.Contains(Regex.Replace(p, @"\{0\}", "主人").Replace("{1}", "猫娘")));
-    static int Count(string shown, string text) => (shown.Length - shown.Replace(text, "").Length) / text.Length;
+    static bool AnyOf(string shown, string key) => Parts(key).Any(p => shown.Contains(p.Replace("{0}", "主人").Replace("{1}", "猫娘")));
 
     // 放好程序的文件夹；今天的运势、随机事件和日期彩蛋都当作已经发生过，结果就不随机了
     static string Quiet()
