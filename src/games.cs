@@ -65,15 +65,16 @@ namespace 猫娘
         private int PickWeightedGame(Random rnd)
         {
             // 计算总权重 = 各游戏权重之和
+            int max = _gamePlayCount.Max();
             int totalWeight = 0;
             for (int i = 0; i < 6; i++)
-                totalWeight += _gamePlayCount[i] + 1;
+                totalWeight += max - _gamePlayCount[i] + 1;
 
             // 累加权重
             int value = rnd.Next(totalWeight);
             for (int i = 0; i < 6; i++)
             {
-                value -= _gamePlayCount[i] + 1;
+                value -= max - _gamePlayCount[i] + 1;
                 if (value < 0)
                     return i + 1;
             }

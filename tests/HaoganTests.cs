@@ -89,4 +89,18 @@ public class HaoganTests
         Assert.True(Program.achievements.GetAchievement("day_100").Unlocked);
         Program.achievements = null;
     }
+
+    [Fact]
+    public void GamePickFavoursTheLeastPlayedGame()
+    {
+        var counts = (int[])typeof(games).GetField("_gamePlayCount", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var pick = typeof(games).GetMethod("PickWeightedGame", BindingFlags.NonPublic | BindingFlags.Instance);
+        var saved = (int[])counts.Clone();
+        new[] { 0, 4, 4, 4, 4, 8 }.CopyTo(counts, 0);
+        var picked = new int[7];
+        var rnd = new System.Random(1);
+        for (int i = 0; i < 3000; i++) picked[(int)pick.Invoke(new games(), new object[] { rnd })]++;
+        saved.CopyTo(counts, 0);
+        Assert.True(picked[1] > picked[6], $"least played {picked[1]}, most played {picked[6]}");
+    }
 }
