@@ -97,6 +97,8 @@ namespace 猫娘
                     days.CheckDayEnd();
                     ConsoleHelper.WriteColored("> ", ConsoleColor.White);
                     input = Console.ReadLine();
+                    if (input == null)
+                        break;
                     if (string.IsNullOrEmpty(input))
                         continue;
 
@@ -177,7 +179,7 @@ namespace 猫娘
 
                 if (!File.Exists("win7兼容模式.bat"))
                 {
-                    string args = "start " + System.Reflection.Assembly.GetExecutingAssembly().Location + " win7";
+                    string args = "start \"\" \"" + System.Reflection.Assembly.GetExecutingAssembly().Location + "\" win7";
                     File.WriteAllText("win7兼容模式.bat", args, System.Text.Encoding.GetEncoding("GB2312"));
                     ConsoleHelper.WriteSystem(LocManager.Get("sys_win7_script_gen"));
                     ConsoleHelper.WriteLine();
@@ -186,7 +188,7 @@ namespace 猫娘
 
                 if (!File.Exists("完整运行猫娘.bat"))
                 {
-                    string args = "start " + System.Reflection.Assembly.GetExecutingAssembly().Location + " -d";
+                    string args = "start \"\" \"" + System.Reflection.Assembly.GetExecutingAssembly().Location + "\" -d";
                     File.WriteAllText("完整运行猫娘.bat", args, System.Text.Encoding.GetEncoding("GB2312"));
                     ConsoleHelper.WriteSystem(LocManager.Get("sys_win7_script_full"));
                     ConsoleHelper.WriteLine();
@@ -273,9 +275,8 @@ namespace 猫娘
             猫娘.MarkerManager.MigrateFromFile("story_25.txt", "story_25");
             猫娘.MarkerManager.MigrateFromFile("story_50.txt", "story_50");
 
-            if (!win7) ThreadPool.QueueUserWorkItem(_ => DownloadUpdateTool());
+            if (!win7) ThreadPool.QueueUserWorkItem(_ => { DownloadUpdateTool(); VerifyUpdateTool(); });
             if (updata && !win7) CheckUpdate();
-            if (!win7) ThreadPool.QueueUserWorkItem(_ => VerifyUpdateTool());
 
             string bakFile = System.Reflection.Assembly.GetExecutingAssembly().Location + ".bak";
             if (File.Exists(bakFile)) File.Delete(bakFile);
@@ -436,8 +437,10 @@ namespace 猫娘
 
         static void ShowDailyFortune()
         {
-            if (!MarkerManager.CheckDaily("daily_fortune")) return;
+            string fortuneKey = "daily_fortune_type_" + DateTime.Now.ToString("yyyyMMdd");
+            if (!MarkerManager.CheckDaily("daily_fortune")) { dailyFortuneType = MarkerManager.GetInt(fortuneKey, -1); return; }
             dailyFortuneType = new Random().Next(0, 10);
+            MarkerManager.Set(fortuneKey, dailyFortuneType.ToString());
             ConsoleHelper.DrawBox(LocManager.Get("fortune_title"), ConsoleColor.Magenta);
             ConsoleHelper.WriteColoredLine("  " + LocManager.Get("fortune_" + dailyFortuneType), ConsoleColor.Yellow);
             ConsoleHelper.DrawSeparator('─', 36, ConsoleColor.DarkGray);
@@ -512,14 +515,14 @@ namespace 猫娘
             try
             {
                 //获取当前程序版本
-                int version = int.Parse(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString().Replace(".", ""));
+                Version version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 //从服务器获取版本号
                 using (WebClient client = new WebClient())
                 {
                     byte[] versionData = client.DownloadData("https://mirror.fenlazo.example/c%23/nya-aicoding/version.txt");
-                    string versionText = System.Text.Encoding.Default.GetString(versionData).Replace(".", "");
+                    Version serverVersion = new Version(System.Text.Encoding.Default.GetString(versionData).Trim());
                     string versionText2 = System.Text.Encoding.Default.GetString(versionData);
-                    if (version < int.Parse(versionText))
+                    if (version < serverVersion)
                     {
                         ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", versionText2, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
                         if (Console.ReadLine() == "y")
@@ -555,13 +558,13 @@ namespace 猫娘
             Thread.Sleep(1000);
             try
             {
-                int version = int.Parse(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString().Replace(".", ""));
+                Version version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 using (WebClient client = new WebClient())
                 {
                     byte[] versionData = client.DownloadData("https://mirror.fenlazo.example/c%23/nya-aicoding/version.txt");
-                    string versionText = System.Text.Encoding.Default.GetString(versionData).Replace(".", "");
+                    Version serverVersion = new Version(System.Text.Encoding.Default.GetString(versionData).Trim());
                     string versionText2 = System.Text.Encoding.Default.GetString(versionData);
-                    if (version < int.Parse(versionText))
+                    if (version < serverVersion)
                     {
                         ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", versionText2, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
                         if (Console.ReadLine() == "y")
@@ -577,7 +580,7 @@ namespace 猫娘
                             ConsoleHelper.WriteLine();
                         }
                     }
-                    else if (version == int.Parse(versionText))
+                    else if (version == serverVersion)
                     {
                         ConsoleHelper.WriteCat(LocManager.Get("sys_latest"));
                         ConsoleHelper.WriteLine();

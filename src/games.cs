@@ -109,7 +109,7 @@ namespace 猫娘
             while (true)
             {
                 string input = Console.ReadLine();
-                if (input == LocManager.Get("game_exit"))
+                if (input == null || input == LocManager.Get("game_exit"))
                 {
                     ConsoleHelper.WriteCat(LocManager.Get("game_exit_msg", master));
                     ConsoleHelper.WriteLine();
@@ -506,13 +506,14 @@ namespace 猫娘
                 }
                 else if (idx1 == idx2 || idx2 == idx3 || idx1 == idx3)
                 {
-                    if (idx1 == 1 || idx2 == 1 || idx3 == 1)
+                    int pair = (idx1 == idx2 || idx1 == idx3) ? idx1 : idx2;
+                    if (pair == 1)
                     {
                         ConsoleHelper.WriteCat(LocManager.Get("game_slot_pair_cat"));
                         ConsoleHelper.WriteLine();
                         totalCoins += 10;
                     }
-                    else if (idx1 == 0 || idx2 == 0 || idx3 == 0)
+                    else if (pair == 0)
                     {
                         ConsoleHelper.WriteCat(LocManager.Get("game_slot_pair_fish"));
                         ConsoleHelper.WriteLine();
