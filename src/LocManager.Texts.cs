@@ -68,7 +68,7 @@ namespace 猫娘
 			
 			SetLang(resolvedLang);
 
-			// 追加：兜底确保启动画面关键键存在（防止外置文档旧版本没有这些键）
+			// 兜底确保启动画面关键键存在（防止外置文档旧版本没有这些键）
 			EnsureCriticalKeys();
 		}
 
