@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Security.Cryptography;
 
@@ -78,6 +79,16 @@ namespace 猫娘
                 aesKey = kdf.GetBytes(32);
                 macKey = kdf.GetBytes(32);
             }
+        }
+    }
+
+    /// <summary>
+    /// Exception type that carries only a message.
+    /// </summary>
+    public class CryptoHelpException : ApplicationException
+    {
+        public CryptoHelpException(string msg) : base(msg)
+        {
         }
     }
 }
