@@ -218,7 +218,7 @@ namespace 猫娘
             ConsoleHelper.WriteLine();
             // ach_progress gets the unlocked count and the total, for example 5 and 23 with the
             // list built above.
-            ConsoleHelper.WriteColored(LocManager.Get("ach_progress", new object[] { unlockedCount, _achievements.Count }), ConsoleColor.Magenta);
+            ConsoleHelper.WriteColored(LocManager.Get("ach_progress", unlockedCount, _achievements.Count), ConsoleColor.Magenta);
             ConsoleHelper.WriteLine();
         }
 

@@ -61,7 +61,7 @@ namespace 猫娘
                 return;
             }
 
-            ConsoleHelper.DrawBox("[ " + LocManager.Get("diary_of", new object[] { Program.name }) + " ]", ConsoleColor.Magenta);
+            ConsoleHelper.DrawBox("[ " + LocManager.Get("diary_of", Program.name) + " ]", ConsoleColor.Magenta);
             ConsoleHelper.WriteLine();
 
             // Shows at most the last five entries in file order, oldest first; with 12 entries the
@@ -75,7 +75,7 @@ namespace 猫娘
             }
 
             // The total count is shown even when only five entries are printed.
-            ConsoleHelper.WriteColored(LocManager.Get("diary_count", new object[] { entries.Length }), ConsoleColor.Gray);
+            ConsoleHelper.WriteColored(LocManager.Get("diary_count", entries.Length), ConsoleColor.Gray);
             ConsoleHelper.WriteLine();
         }
 

@@ -110,13 +110,11 @@ namespace 猫娘
             string displayName = Program.name ?? LocManager.Get("default_name");
             // console_title is formatted with name, affection, day number and available actions in
             // that order, so the localized text must use those indexes.
-            Console.Title = LocManager.Get("console_title", new object[]
-            {
+            Console.Title = LocManager.Get("console_title",
                 displayName,
                 Program.haogan.get(),
                 Program.days.day,
-                Program.days.get_available_action()
-            });
+                Program.days.get_available_action());
         }
 
         /// <summary>

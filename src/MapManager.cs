@@ -268,43 +268,43 @@ namespace 猫娘
             {
                 case "park":
                     pool = new[] {
-                        new[] { $"park_butterfly|{LocManager.Get("event_park_butterfly_msg", (object)Program.name)}" },
-                        new[] { $"park_cat|{LocManager.Get("event_park_cat_msg", (object)Program.name)}" },
+                        new[] { $"park_butterfly|{LocManager.Get("event_park_butterfly_msg", Program.name)}" },
+                        new[] { $"park_cat|{LocManager.Get("event_park_cat_msg", Program.name)}" },
                     };
                     break;
                 case "street":
                     pool = new[] {
-                        new[] { $"street_food|{LocManager.Get("event_street_food_msg", (object)Program.name)}" },
-                        new[] { $"street_shop|{LocManager.Get("event_street_shop_msg", (object)Program.name)}" },
+                        new[] { $"street_food|{LocManager.Get("event_street_food_msg", Program.name)}" },
+                        new[] { $"street_shop|{LocManager.Get("event_street_shop_msg", Program.name)}" },
                     };
                     break;
                 case "cafe":
                     pool = new[] {
-                        new[] { $"cafe_other|{LocManager.Get("event_cafe_other_msg", (object)Program.name)}" },
-                        new[] { $"cafe_menu|{LocManager.Get("event_cafe_menu_msg", (object)Program.name)}" },
+                        new[] { $"cafe_other|{LocManager.Get("event_cafe_other_msg", Program.name)}" },
+                        new[] { $"cafe_menu|{LocManager.Get("event_cafe_menu_msg", Program.name)}" },
                     };
                     break;
                 case "beach":
                     pool = new[] {
-                        new[] { $"beach_shell|{LocManager.Get("event_beach_shell_msg", (object)Program.name)}" },
-                        new[] { $"beach_swim|{LocManager.Get("event_beach_swim_msg", (object)Program.name)}" },
+                        new[] { $"beach_shell|{LocManager.Get("event_beach_shell_msg", Program.name)}" },
+                        new[] { $"beach_swim|{LocManager.Get("event_beach_swim_msg", Program.name)}" },
                     };
                     break;
                 case "amusement":
                     pool = new[] {
-                        new[] { $"amusement_food|{LocManager.Get("event_amuse_food_msg", (object)Program.name)}" },
-                        new[] { $"amusement_photo|{LocManager.Get("event_amuse_photo_msg", (object)Program.name)}" },
+                        new[] { $"amusement_food|{LocManager.Get("event_amuse_food_msg", Program.name)}" },
+                        new[] { $"amusement_photo|{LocManager.Get("event_amuse_photo_msg", Program.name)}" },
                     };
                     break;
                 case "mountain":
                     pool = new[] {
-                        new[] { $"mountain_echo|{LocManager.Get("event_mtn_echo_msg", (object)Program.name)}" },
-                        new[] { $"mountain_stone|{LocManager.Get("event_mtn_stone_msg", (object)Program.name)}" },
+                        new[] { $"mountain_echo|{LocManager.Get("event_mtn_echo_msg", Program.name)}" },
+                        new[] { $"mountain_stone|{LocManager.Get("event_mtn_stone_msg", Program.name)}" },
                     };
                     break;
                 default: // home
                     pool = new[] {
-                        new[] { $"home_window|{LocManager.Get("event_home_window_msg", (object)Program.name)}" },
+                        new[] { $"home_window|{LocManager.Get("event_home_window_msg", Program.name)}" },
                     };
                     break;
             }
