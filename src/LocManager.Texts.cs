@@ -18,8 +18,7 @@ namespace 猫娘
             
             try 
             {
-                string customPath = File.ReadAllText(path, Encoding.UTF8).Trim();
-                return customPath;
+                return File.ReadAllText(path, Encoding.UTF8).Trim();
             }
             catch { return null; }
         }
@@ -134,8 +133,7 @@ namespace 猫娘
 
         public static string[] GetList(string key)
         {
-            string raw = Get(key);
-            return raw.Split('|');
+            return Get(key).Split('|');
         }
 
         // 导出当前语言为JSON格式

@@ -48,8 +48,7 @@ namespace 猫娘
             // Migrate from old plain-text coins.txt
             if (SaveHelper.FileExists(CoinsFileOld))
             {
-                bool ok = int.TryParse(SaveHelper.ReadFirstLine(CoinsFileOld), out _coins);
-                if (!ok) _coins = 20;
+                if (!int.TryParse(SaveHelper.ReadFirstLine(CoinsFileOld), out _coins)) _coins = 20;
                 SaveCoins();
                 SaveHelper.DeleteFile(CoinsFileOld);
                 return;

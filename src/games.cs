@@ -140,13 +140,12 @@ namespace 猫娘
                 if (guess == answer)
                 {
                     string timeBonus = "";
-                    int chancesLeft = chances;
-                    int affectionBonus = 1 + (chancesLeft / 2);
-                    int coinsReward = 3 + (chancesLeft * 2);
+                    int affectionBonus = 1 + (chances / 2);
+                    int coinsReward = 3 + (chances * 2);
 
-                    if (chancesLeft >= 4)
+                    if (chances >= 4)
                         timeBonus = LocManager.Get("game_guess_perfect");
-                    else if (chancesLeft >= 2)
+                    else if (chances >= 2)
                         timeBonus = LocManager.Get("game_guess_fast");
 
                     ConsoleHelper.WriteSuccess(LocManager.Get("game_guess_win", master) + timeBonus);
