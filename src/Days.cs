@@ -40,7 +40,7 @@ namespace 猫娘
 		
 		public bool CheckDayEnd()
 		{
-			if (this.action >= 5)
+			if (this.action >= Constants.MaxAction)
 			{
 				this.day ++;
 				MapManager.ResetToHome();
@@ -75,7 +75,7 @@ namespace 猫娘
 		
 		public int get_available_action()
 		{
-			return 5 - this.action;
+			return Constants.MaxAction - this.action;
 		}
 		
 		public void save() 

@@ -142,7 +142,7 @@ namespace 猫娘
 			ConsoleHelper.WriteCat(lines[1]);
 			ConsoleHelper.WriteLine();
 
-			int maxSlots = Math.Min(16, item.quantity?.Length ?? 0);
+			int maxSlots = Math.Min(Constants.ItemCount, item.quantity?.Length ?? 0);
 			for (int i = 0; i < maxSlots; i++) Program.item.getitem(i, 5);
 			Program.item.saveitemquantity();
 

@@ -311,7 +311,7 @@ namespace 猫娘
 
         static void InitItems()
         {
-            int itemsSize = 16;
+            int itemsSize = Constants.ItemCount;
 
             if (!item.loaditem())
             {
@@ -1178,10 +1178,10 @@ namespace 猫娘
             ConsoleHelper.DrawBox(LocManager.Get("status_title", name), ConsoleColor.Cyan);
             ConsoleHelper.WriteLine();
             int affection = haogan.get();
-            ConsoleHelper.WriteColored(LocManager.Get("status_affection"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(affection + "/" + 999 + "  [" + GetAffectionBar(affection) + "]", ConsoleHelper.GetAffectionColor(affection));
+            ConsoleHelper.WriteColored(LocManager.Get("status_affection"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(affection + "/" + Constants.MaxAffection + "  [" + GetAffectionBar(affection) + "]", ConsoleHelper.GetAffectionColor(affection));
             ConsoleHelper.WriteColored(LocManager.Get("status_mood"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(haogan.Mood.ToString(), ConsoleColor.Yellow);
             ConsoleHelper.WriteColored(LocManager.Get("status_days"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(LocManager.Get("days_fmt", days.day), ConsoleColor.Cyan);
-            ConsoleHelper.WriteColored(LocManager.Get("status_action"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(days.get_available_action() + "/" + 5, days.get_available_action() > 3 ? ConsoleColor.Green : ConsoleColor.Yellow);
+            ConsoleHelper.WriteColored(LocManager.Get("status_action"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(days.get_available_action() + "/" + Constants.MaxAction, days.get_available_action() > 3 ? ConsoleColor.Green : ConsoleColor.Yellow);
             ConsoleHelper.WriteColored(LocManager.Get("status_mute"), ConsoleColor.White); ConsoleHelper.WriteColoredLine(jinyan ? LocManager.Get("status_muted") : LocManager.Get("status_free"), jinyan ? ConsoleColor.Red : ConsoleColor.Green);
             ConsoleHelper.WriteLine();
             ConsoleHelper.WriteColoredLine(LocManager.Get("status_items"), ConsoleColor.DarkGray);
@@ -1198,7 +1198,7 @@ namespace 猫娘
 
         static string GetAffectionBar(int value)
         {
-            int filled = (int)((double)value / 999 * 20);
+            int filled = (int)((double)value / Constants.MaxAffection * 20);
             if (filled > 20) filled = 20;
             string s = "";
             for (int i = 0; i < 20; i++) s += i < filled ? "♥" : "♡";
