@@ -223,7 +223,7 @@ namespace 猫娘
 			Program.haogan.save();
 			Program.days.change_action(1);
 			Program.days.save();
-			Program.pgiitem();
+			Program.FindItemByChance();
 		}
 
 		private static void TriggerSecret()

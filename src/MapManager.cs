@@ -204,7 +204,7 @@ namespace 猫娘
                 Thread.Sleep(400);
                 ConsoleHelper.WriteSystem(LocManager.Get("map_found_item", target.Name));
                 ConsoleHelper.WriteLine();
-                Program.pgiitem();
+                Program.FindItemByChance();
             }
 
             // 成就检查

@@ -30,7 +30,7 @@ namespace 猫娘
         public static AchievementManager achievements;
         static string[] startupArgs;
 
-        public static void pgiitem()
+        public static void FindItemByChance()
         {
             lock (_randLock)
             {
@@ -848,7 +848,7 @@ namespace 猫娘
             haogan.save();
             days.change_action(1);
             days.save();
-            pgiitem();
+            FindItemByChance();
             if (mult > 1)
                 ConsoleHelper.WriteSuccess(LocManager.Get("fortune_bonus"));
             ConsoleHelper.WriteLine();
@@ -860,7 +860,7 @@ namespace 猫娘
             ConsoleHelper.WriteCat(r[rand.Next(0, r.Length)]);
             ConsoleHelper.WriteLine();
             int mult = IsDoubleAffection() ? 2 : 1;
-            haogan.change(mult, true); haogan.save(); days.change_action(1); days.save(); pgiitem();
+            haogan.change(mult, true); haogan.save(); days.change_action(1); days.save(); FindItemByChance();
             ConsoleHelper.WriteLine();
         }
 
@@ -1211,7 +1211,7 @@ namespace 猫娘
             ConsoleHelper.WriteCat(jokes[rand.Next(0, jokes.Length)].Replace("{0}", master).Replace("{1}", name));
             ConsoleHelper.WriteLine();
             haogan.change(1, true);
-            haogan.save(); days.change_action(1); days.save(); pgiitem();
+            haogan.save(); days.change_action(1); days.save(); FindItemByChance();
         }
 
         static void DoJue()
@@ -1232,7 +1232,7 @@ namespace 猫娘
             string[] chats = LocManager.Get("chat_lines").Split('|');
             ConsoleHelper.WriteCat(chats[rand.Next(0, chats.Length)].Replace("{0}", master));
             ConsoleHelper.WriteLine();
-            haogan.change(1, true); haogan.save(); days.change_action(1); days.save(); pgiitem();
+            haogan.change(1, true); haogan.save(); days.change_action(1); days.save(); FindItemByChance();
         }
 
         static int CalcStreak(DateTime lastDate)

@@ -175,7 +175,7 @@ namespace 猫娘
                         ConsoleHelper.WriteLine();
                         haogan.change(2, true);
                         haogan.save();
-                        Program.pgiitem();
+                        Program.FindItemByChance();
                         return;
                     }
 
@@ -281,7 +281,7 @@ namespace 猫娘
                 ConsoleHelper.WriteLine();
                 haogan.change(3, true);
                 haogan.save();
-                Program.pgiitem();
+                Program.FindItemByChance();
                 int reward = 8;
                 if (Program.IsLuckyDay()) reward *= 2;
                 ShopManager.AddCoins(reward);
@@ -397,7 +397,7 @@ namespace 猫娘
                     {
                         haogan.change(1, true);
                         haogan.save();
-                        Program.pgiitem();
+                        Program.FindItemByChance();
                     }
                     return;
                 }
@@ -430,7 +430,7 @@ namespace 猫娘
                     ConsoleHelper.WriteLine();
                     haogan.change(1, true);
                     haogan.save();
-                    Program.pgiitem();
+                    Program.FindItemByChance();
                     return;
                 }
             }
