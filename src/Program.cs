@@ -521,10 +521,10 @@ namespace 猫娘
                 {
                     byte[] versionData = client.DownloadData("https://mirror.fenlazo.example/c%23/nya-aicoding/version.txt");
                     Version serverVersion = new Version(System.Text.Encoding.Default.GetString(versionData).Trim());
-                    string versionText2 = System.Text.Encoding.Default.GetString(versionData);
+                    string serverVersionText = System.Text.Encoding.Default.GetString(versionData);
                     if (version < serverVersion)
                     {
-                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", versionText2, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
+                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", serverVersionText, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
                         if (Console.ReadLine() == "y")
                         {
                             string myapp = System.Reflection.Assembly.GetExecutingAssembly().Location;
@@ -563,10 +563,10 @@ namespace 猫娘
                 {
                     byte[] versionData = client.DownloadData("https://mirror.fenlazo.example/c%23/nya-aicoding/version.txt");
                     Version serverVersion = new Version(System.Text.Encoding.Default.GetString(versionData).Trim());
-                    string versionText2 = System.Text.Encoding.Default.GetString(versionData);
+                    string serverVersionText = System.Text.Encoding.Default.GetString(versionData);
                     if (version < serverVersion)
                     {
-                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", versionText2, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
+                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", serverVersionText, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
                         if (Console.ReadLine() == "y")
                         {
                             string myapp = System.Reflection.Assembly.GetExecutingAssembly().Location;
