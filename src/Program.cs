@@ -520,11 +520,11 @@ namespace 猫娘
                 using (WebClient client = new WebClient())
                 {
                     byte[] versionData = client.DownloadData("https://mirror.fenlazo.example/c%23/nya-aicoding/version.txt");
-                    Version serverVersion = new Version(System.Text.Encoding.Default.GetString(versionData).Trim());
                     string serverVersionText = System.Text.Encoding.Default.GetString(versionData);
+                    Version serverVersion = new Version(serverVersionText.Trim());
                     if (version < serverVersion)
                     {
-                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", serverVersionText, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
+                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", serverVersionText, version.ToString()));
                         if (Console.ReadLine() == "y")
                         {
                             string myapp = System.Reflection.Assembly.GetExecutingAssembly().Location;
@@ -562,11 +562,11 @@ namespace 猫娘
                 using (WebClient client = new WebClient())
                 {
                     byte[] versionData = client.DownloadData("https://mirror.fenlazo.example/c%23/nya-aicoding/version.txt");
-                    Version serverVersion = new Version(System.Text.Encoding.Default.GetString(versionData).Trim());
                     string serverVersionText = System.Text.Encoding.Default.GetString(versionData);
+                    Version serverVersion = new Version(serverVersionText.Trim());
                     if (version < serverVersion)
                     {
-                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", serverVersionText, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()));
+                        ConsoleHelper.WriteCat(LocManager.Get("sys_update_avail", serverVersionText, version.ToString()));
                         if (Console.ReadLine() == "y")
                         {
                             string myapp = System.Reflection.Assembly.GetExecutingAssembly().Location;
