@@ -520,7 +520,7 @@ namespace 猫娘
                     }
                     else
                     {
-                        ConsoleHelper.WriteCat(LocManager.Get("game_slot_pair", symbols[(idx1 == idx2) ? idx1 : idx3]));
+                        ConsoleHelper.WriteCat(LocManager.Get("game_slot_pair", symbols[pair]));
                         ConsoleHelper.WriteLine();
                         totalCoins += 3;
                     }
